@@ -2,10 +2,6 @@ using System;
 using System.Globalization;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using System.Security;
-using System.Security.AccessControl;
-using System.Security.Permissions;
-using System.Security.Principal;
 
 using ZooPlugin;
 namespace RhinoMembraneZoo
