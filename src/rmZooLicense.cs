@@ -181,8 +181,7 @@ namespace RhinoMembraneZoo
     /// </summary>
     public string FormatErrorMessage(int messageId, CultureInfo locale)
     {
-      string message = "The license is invalid.";
-      return message;
+      return "The license is invalid.";
     }
 
     /// <summary>
